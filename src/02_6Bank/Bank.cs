@@ -1,0 +1,7 @@
+namespace BranoRen
+{
+    public interface Bank
+    {
+        decimal ExchangeRate(Currency c1, Currency c2);
+    }
+}
