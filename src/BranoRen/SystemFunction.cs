@@ -308,7 +308,7 @@ namespace BranoRen
             if (sourceSt == null) return null;
             if (sourceSt.Trim().EndsWith(splitstr))
             {
-                sourceSt = sourceSt.Substring(0,sourceSt.Trim().Length-1);
+                sourceSt = sourceSt.Trim().Substring(0,sourceSt.Trim().Length-1);
             };
             string[] returnStr;
             if (regex.IsMatch(sourceSt))
@@ -991,9 +991,9 @@ namespace BranoRen
 
         public static string EnCryptString(string value)
         {
-            string E = "<RSA_PUBLIC_EXPONENT>";
-            string N = "<RSA_MODULUS>";
-            string D = "<RSA_PRIVATE_EXPONENT>";
+            string E = "3533";
+            string N = "11413";
+            string D = "6597";
 
             NorroTro ts = new NorroTro();
             ts.PublicKey = Convert.ToInt32(E);
@@ -1006,9 +1006,9 @@ namespace BranoRen
 
         public static string DeCryptString(string code)
         {
-            string E = "<RSA_PUBLIC_EXPONENT>";
-            string N = "<RSA_MODULUS>";
-            string D = "<RSA_PRIVATE_EXPONENT>";
+            string E = "3533";
+            string N = "11413";
+            string D = "6597";
 
             NorroTro ts = new NorroTro();
             ts.PrivateKey=Convert.ToInt32(D);
