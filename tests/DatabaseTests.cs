@@ -60,6 +60,25 @@ namespace BranoRen.Tests
         }
 
         [Fact]
+        public void PageControlChangesOnlyThePropertiesItHolds()
+        {
+            PageControl control = new PageControl("btnOk", "Text", "OK");
+            control.AddNew("ToolTip", "Save");
+            control["Text"] = "Done";
+            Assert.Equal("Done", control["Text"]);
+            Assert.Throws<ArgumentNullException>(() => control["Width"] = 5);
+            control.Remove("ToolTip");
+            Assert.False(control.Exists("ToolTip"));
+            Assert.Throws<ArgumentNullException>(() => control.Remove("ToolTip"));
+            Assert.Equal(new object[] { "Text" }, new System.Collections.ArrayList(control.Properties).ToArray());
+            PageControls controls = new PageControls("other.aspx", 1);
+            controls.AddNew(control);
+            Assert.True(controls.ExistsControl(control));
+            controls.Remove(0);
+            Assert.Same(control, controls[0]);
+        }
+
+        [Fact]
         public void SaveCacheTableStoresRowsUnderANewId()
         {
             DataTable dt = SystemFunction.MakeCacheTable(1);
