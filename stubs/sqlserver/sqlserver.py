@@ -39,21 +39,22 @@ def tokens(text):
 
 def statements(toks):
     """Splits a batch into statements: at ';' and at a statement keyword outside parentheses."""
-    out, cur, depth = [], [], 0
+    out, cur, words, depth = [], [], [], 0
     for kind, text in toks:
         up = text.upper()
         if text == ";" and depth == 0:
             out.append(cur)
-            cur = []
+            cur, words = [], []
             continue
-        words = [t.upper() for k, t in cur if k == "word"]
         if kind == "word" and depth == 0 and up in STARTERS and words:
             insert_select = up == "SELECT" and words[0] == "INSERT" and "VALUES" not in words
             if not insert_select and words[-1] not in ("UNION", "ALL", "EXCEPT", "INTERSECT"):
                 out.append(cur)
-                cur = []
+                cur, words = [], []
         depth += (text == "(") - (text == ")")
         cur.append((kind, text))
+        if kind == "word":
+            words.append(up)
     out.append(cur)
     return [s for s in out if any(k != "ws" for k, _ in s)]
 
