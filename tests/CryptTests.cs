@@ -34,6 +34,7 @@ namespace BranoRen.Tests
             string code = StringEncryptor.Encrypt("password");
             Assert.NotEqual("password", code);
             Assert.Equal("password", StringEncryptor.Decrypt(code));
+            Assert.Equal("café", StringEncryptor.Decrypt(StringEncryptor.Encrypt("café")));
             Assert.Throws<StringEncryptorException>(() => StringEncryptor.Decrypt("not base64!"));
             Assert.Throws<StringEncryptorException>(() => StringEncryptor.Encrypt(null));
         }
@@ -42,6 +43,10 @@ namespace BranoRen.Tests
         public void StringHasherGivesBase64Sha1()
         {
             Assert.Equal("qZk+NkcGgWq6PiVxeFDCbJzQ2J0=", StringHasher.Hash("abc"));
+            Assert.NotEqual(StringHasher.Hash("é"), StringHasher.Hash("è"));
+            string[] hashes = new string[4000];
+            System.Threading.Tasks.Parallel.For(0, hashes.Length, i => hashes[i] = StringHasher.Hash("abc"));
+            Assert.All(hashes, h => Assert.Equal("qZk+NkcGgWq6PiVxeFDCbJzQ2J0=", h));
         }
     }
 }

@@ -40,6 +40,8 @@ namespace BranoRen.Tests
         {
             Assert.Equal("Save", LangResource.GetString(1, 10));
             DBClient.NonQuery("insert lnresource values (30, 1, N'Late'), (30, 2, N'晚'), (31, 2, N'迟')", DBClient.strConnection);
+            System.Threading.Tasks.Parallel.Invoke(() => LangResource.GetString(30), () => LangResource.GetString(30),
+                () => LangResource.GetStringArray(31), () => LangResource.GetStringArray(31));
             Assert.Equal("晚", LangResource.GetString(2, 30));
             Assert.Equal("Late", LangResource.GetString(1, 30));
             Assert.Equal(new[] { null, "迟" }, LangResource.GetStringArray(31));
@@ -84,6 +86,7 @@ namespace BranoRen.Tests
             DataTable dt = SystemFunction.MakeCacheTable(1);
             dt.Columns.Add("dc1", typeof(DateTime));
             dt.Rows.Add("abc", new DateTime(2026, 3, 5));
+            dt.Rows.Add("it's", DBNull.Value);
             int id = SystemFunction.SaveCacheTable(dt);
             Assert.NotEqual(id, SystemFunction.SaveCacheTable(dt));
             using (IDataReader reader = SysUtil.RunSql("select cdfil0, cdfil1 from sycchd where cdiden = @id",
@@ -92,6 +95,9 @@ namespace BranoRen.Tests
                 Assert.True(reader.Read());
                 Assert.Equal("abc", reader[0]);
                 Assert.Equal("2026-3-5", reader[1]);
+                Assert.True(reader.Read());
+                Assert.Equal("it's", reader[0]);
+                Assert.Equal("", reader[1]);
                 Assert.False(reader.Read());
             }
         }
@@ -104,6 +110,14 @@ namespace BranoRen.Tests
             Assert.Throws<SqlException>(() => SystemFunction.SaveCacheTable(dt, "DeadDb"));
             Assert.True(SystemFunction.SaveCacheTable(dt, DBClient.strConnection) > 0);
             Assert.True(SystemFunction.SaveCacheTable(dt, "NoSuchKey") > 0);
+        }
+
+        [Fact]
+        public void RunSqlGivesBackItsConnection()
+        {
+            for (int i = 0; i < 120; i++)
+                using (IDataReader reader = SysUtil.RunSql("select 1", new IDataParameter[0]))
+                    Assert.True(reader.Read());
         }
 
         [Fact]

@@ -39,6 +39,7 @@ namespace BranoRen.Tests
         {
             Assert.Equal(new[] { "a", "b" }, SystemFunction.SplitString(" a;b; "));
             Assert.Equal(new[] { "a", "b" }, SystemFunction.SplitString("a,b", ","));
+            Assert.Equal(new[] { "a", "b" }, SystemFunction.SplitString("a.b", "."));
             Assert.Equal(new[] { "ab" }, SystemFunction.SplitString("ab"));
             Assert.Null(SystemFunction.SplitString(null));
             Assert.Equal("abc", SystemFunction.Left("abcdef", 3));

@@ -71,13 +71,13 @@ namespace BranoRen.Tests
         public void RequestHelpersReadTheCurrentRequest()
         {
             PageHost page = PageHost.Start();
-            Assert.Equal(new[] { "192.0.2.7", "False", "http://web.example.test/shop/",
-                "http://web.example.test/shop/Control/GioImage.aspx?id=", "True" }, page.Serve("192.0.2.7", "10.1.2.3", "here.aspx"));
+            Assert.Equal(new[] { "10.0.0.7", "False", "http://web.example.test/shop/",
+                "http://web.example.test/shop/Control/GioImage.aspx?id=", "True" }, page.Serve("10.0.0.7", "192.0.2.9", "here.aspx"));
             string[] direct = page.Serve(null, "10.1.2.3", "gone.aspx");
             Assert.Equal("10.1.2.3", direct[0]);
             Assert.Equal("True", direct[1]);
             Assert.Equal("False", direct[4]);
-            Assert.Equal("True", page.Serve("203.0.113.100", "192.0.2.9", "")[1]);
+            Assert.Equal("True", page.Serve("192.0.2.7", "203.0.113.100", "")[1]);
             Assert.False(SystemFunction.URLFileExists("here.aspx"));
         }
 

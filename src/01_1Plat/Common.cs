@@ -50,7 +50,7 @@ namespace BranoRen
             cmd.CommandTimeout = 100;
             foreach (IDataParameter idp in sqlParams)
                 cmd.Parameters.Add(idp);
-            return cmd.ExecuteReader();
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
         }
 
         #region 数组及容器处理

@@ -304,7 +304,7 @@ namespace BranoRen
         /// 
         public static string[] SplitString(string sourceSt, string splitstr)
         {
-            Regex regex = new Regex(splitstr);//定义一个Regex对象实例 
+            Regex regex = new Regex(Regex.Escape(splitstr));//定义一个Regex对象实例 
             if (sourceSt == null) return null;
             if (sourceSt.Trim().EndsWith(splitstr))
             {
@@ -396,7 +396,7 @@ namespace BranoRen
                     strTextInsertCol.Append(columnText);
                     foreach (DataColumn dc in dataTable.Columns)
                     {
-                        if (dc.DataType == typeof(DateTime))
+                        if (dc.DataType == typeof(DateTime) && !(drTemp[dc] is DBNull))
                         {
                             DateTime dt = Convert.ToDateTime(drTemp[dc]);
                             string strDate = dt.Year + "-" + dt.Month + "-" + dt.Day;
@@ -404,7 +404,7 @@ namespace BranoRen
                         }
                         else
                         {
-                            strTextInsertCol.Append(",N'" + drTemp[dc].ToString().Replace("'", "''''") + "'");
+                            strTextInsertCol.Append(",N'" + drTemp[dc].ToString().Replace("'", "''") + "'");
                         }
                     }
                     strTextInsertCol.Append(")");
@@ -736,7 +736,7 @@ namespace BranoRen
 
         public static void SendMail(string from, string to, string cc, string subject, string body)
         {
-            SendMail(from, to, cc, null, subject, body, null, "mailuser", "<SMTP_PASSWORD>","maildomain");
+            SendMail(from, to, cc, null, subject, body, null, "mailuser", ConfigurationManager.AppSettings["SmtpPassword"],"maildomain");
         }
 
         public static void SendMail(string from, string to, string cc, string subject, string body,string user,string password,string domain)
@@ -1352,7 +1352,7 @@ namespace BranoRen
         {
             get
             {
-                string ip = BrowsingIP;
+                string ip = HttpContext.Current.Request.UserHostAddress;
                 bool retValue = false;
                 if (ip.StartsWith("10."))
                 {

@@ -16,7 +16,7 @@ namespace BranoRen
 
 			try
 			{
-				byte[] lauTemp = ASCIIEncoding.ASCII.GetBytes(psSourceData);
+				byte[] lauTemp = Encoding.UTF8.GetBytes(psSourceData);
 				MemoryStream loMStream = new MemoryStream();
 				DESCryptoServiceProvider aDC = new DESCryptoServiceProvider();
 

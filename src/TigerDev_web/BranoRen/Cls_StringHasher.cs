@@ -9,8 +9,10 @@ namespace BranoRen
 		private static SHA1Managed hasher = new SHA1Managed();
 		public static string Hash(string psStringBeforeHash)
 		{
-			byte[] hashBase = ASCIIEncoding.ASCII.GetBytes(psStringBeforeHash);
-			byte[] hashResult = hasher.ComputeHash(hashBase);
+			byte[] hashBase = Encoding.UTF8.GetBytes(psStringBeforeHash);
+			byte[] hashResult;
+			lock (hasher)
+				hashResult = hasher.ComputeHash(hashBase);
 			return Convert.ToBase64String(hashResult,0,hashResult.Length);
 		}
     }

@@ -13,7 +13,7 @@ namespace BranoRen
 		private static string [,] _langType;
 		private static int _langCount;
 		
-		private static System.Collections.Hashtable _langResource = new System.Collections.Hashtable();
+		private static System.Collections.Hashtable _langResource = System.Collections.Hashtable.Synchronized(new System.Collections.Hashtable());
 
 		/// <summary>
 		/// 静态构造函数 初始化语种信息
@@ -155,7 +155,7 @@ namespace BranoRen
 						if (langId == lang - 1)
 							retval = row["lrmsge"].ToString();
 					}
-					_langResource.Add(resID,strArray);
+					_langResource[resID] = strArray;
 				}
 			}
 			return retval;
@@ -181,7 +181,7 @@ namespace BranoRen
 						int lang = Convert.ToInt16(row["lrlang"] );
 						retval[lang - 1] = row["lrmsge"].ToString();
 					}
-					_langResource.Add(resID,retval);
+					_langResource[resID] = retval;
 				}
 			}
 		
