@@ -1,5 +1,5 @@
 // Stand-in for the outside CompressDataSet library, which no registry serves: a small working
-// replacement written from its callers in src/01_1Plat/Common.cs (SysUtil.SerializeDataSet2 and
+// replacement written from its callers in src/BranoRen/Common.cs (SysUtil.SerializeDataSet2 and
 // DeserializeDataSet2). It carries a DataSet's tables, their typed columns and their rows through
 // BinaryFormatter as plain arrays.
 using System;
