@@ -243,7 +243,7 @@ namespace BranoRen
             BinaryFormatter binForm = new BinaryFormatter();
             MemoryStream memStream = new MemoryStream(data);
             DataSetSurrogate myData2 = (DataSetSurrogate)binForm.Deserialize(memStream);
-            T ds2 = (T)(object)myData2.ConvertToDataSet();
+            T ds2 = (T)myData2.ConvertToDataSet();
             memStream.Close();
             return ds2;
         }

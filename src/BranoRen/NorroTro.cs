@@ -29,7 +29,7 @@ namespace BranoRen
 			for(loopIndex = 0; loopIndex < length; loopIndex++)
 			{
                 letter = strbyte[loopIndex];
-                lngCryptMessage = Crypt(System.Convert.ToInt32(letter), this.PublicKey);
+                lngCryptMessage = Crypt(letter, this.PublicKey);
 				encoded = encoded + this.NumberToHex(lngCryptMessage, 4);
 			}
 			return encoded;
@@ -101,7 +101,7 @@ namespace BranoRen
 		public string NumberToHex(int pLngNumber, int pLngLength)
 		{
 			//使用C#自带的方法转换
-			return pLngNumber.ToString("X").PadLeft(pLngLength, Convert.ToChar("0"));
+			return pLngNumber.ToString("X").PadLeft(pLngLength, '0');
 		}
 
 		/// <summary>

@@ -59,7 +59,7 @@ namespace BranoRen
             {
                 try
                 {
-                    int i = Convert.ToInt32(value);
+                    Convert.ToInt32(value);
                     return true;
                 }
                 catch
@@ -101,7 +101,7 @@ namespace BranoRen
             {
                 try
                 {
-                    DateTime dt = DateTime.Parse(value.ToString());
+                    DateTime.Parse(value.ToString());
                     return true;
                 }
                 catch (System.FormatException)
@@ -126,7 +126,7 @@ namespace BranoRen
             {
                 try
                 {
-                    Boolean b = Boolean.Parse(value.ToString());
+                    Boolean.Parse(value.ToString());
                     return true;
                 }
                 catch (System.FormatException)
@@ -271,7 +271,6 @@ namespace BranoRen
             for (int i = 0; i < parentControl.Controls.Count; i++)
             {
                 System.Web.UI.Control childControl = parentControl.Controls[i];
-                string childid = childControl.ID;
                 // Recursively search the next level of child controls
                 tgtControl = GetControl(childControl, controlID);
 
@@ -330,7 +329,7 @@ namespace BranoRen
         /// <returns></returns>
         public static int SaveCacheTable(DataTable dataTable)
         {
-            return SaveCacheTable(dataTable, (string)null);
+            return SaveCacheTable(dataTable, null);
 
         }
         /// <summary>
@@ -524,7 +523,7 @@ namespace BranoRen
 
 
                 StringWriter wrt = new System.IO.StringWriter();
-                MemoryStream BaseMs = new System.IO.MemoryStream();
+                MemoryStream BaseMs;
 
                 //Create the xmlTextWriter.
                 XmlTextWriter writer = new XmlTextWriter(wrt);
@@ -605,7 +604,7 @@ namespace BranoRen
 
                 writer.WriteAttributeString("rs", "number", "urn:schemas-microsoft-com:rowset", icount.ToString());
                 writer.WriteAttributeString("rs", "baseCatalog", "urn:schemas-microsoft-com:rowset", dbname);
-                writer.WriteAttributeString("rs", "baseTable", "urn:schemas-microsoft-com:rowset", dc.Table.TableName.ToString());
+                writer.WriteAttributeString("rs", "baseTable", "urn:schemas-microsoft-com:rowset", dc.Table.TableName);
                 writer.WriteAttributeString("rs", "keycolumn", "urn:schemas-microsoft-com:rowset", dc.Unique.ToString());
                 writer.WriteAttributeString("rs", "autoincrement", "urn:schemas-microsoft-com:rowset", dc.AutoIncrement.ToString());
 
@@ -905,7 +904,7 @@ namespace BranoRen
             {
                 if (ConfigurationManager.AppSettings["PercentFomat"] != null)
                 {
-                    return ConfigurationManager.AppSettings["PercentFomat"].ToString();
+                    return ConfigurationManager.AppSettings["PercentFomat"];
                 }
                 else
                 {
@@ -993,7 +992,6 @@ namespace BranoRen
         {
             string E = "3533";
             string N = "11413";
-            string D = "6597";
 
             NorroTro ts = new NorroTro();
             ts.PublicKey = Convert.ToInt32(E);
@@ -1006,7 +1004,6 @@ namespace BranoRen
 
         public static string DeCryptString(string code)
         {
-            string E = "3533";
             string N = "11413";
             string D = "6597";
 
@@ -1051,7 +1048,6 @@ namespace BranoRen
         public static int GetDateInMonthWeek(DateTime d)
         {
             //本月第一天
-            int day = d.Day;
             int month = d.Month;
             int year = d.Year;
 
@@ -1066,7 +1062,6 @@ namespace BranoRen
             DateTime firstLastDayInWeekThree = firstLastDayInWeekTwo.AddDays(7);
             DateTime firstLastDayInWeekFour = firstLastDayInWeekThree.AddDays(7);
             DateTime firstLastDayInWeekFive = firstLastDayInWeekFour.AddDays(7);
-            DateTime firstLastDayInWeekSix = firstLastDayInWeekFive.AddDays(7);
             int retValue = 0;
             if (d >= firstDayInMonth && d <= firstLastDayInWeekOne)
             {
@@ -1177,7 +1172,6 @@ namespace BranoRen
         public static List<MonthWeek> GetMonthWeeks(DateTime d)
         {
             //本月第一天
-            int day = d.Day;
             int month = d.Month;
             int year = d.Year;
 
@@ -1190,15 +1184,12 @@ namespace BranoRen
 
 
             List<MonthWeek> monthWeek = new List<MonthWeek>();
-            int fRestCount = fFirstRestCount;
             DateTime fromDate = firstDayInMonth;
-            DateTime toDate = new DateTime(year, month, fRestCount);
-            int num = 0;
+            DateTime toDate = new DateTime(year, month, fFirstRestCount);
             if (firstDayofWeek <= 3)
             {
                 fromDate = toDate.AddDays(-6);
                 monthWeek.Add(new MonthWeek(fromDate,toDate));
-                num++;
             }
 
             for (int i = 2; i < 6; i++)
@@ -1211,12 +1202,10 @@ namespace BranoRen
                     break;
                 }
                 monthWeek.Add(new MonthWeek(fromDate, toDate));
-                num++;
             }
             if (lastDayofWeek >= 3)
             {
                 monthWeek.Add(new MonthWeek(fromDate, toDate));
-                num++;
             }
             return monthWeek;
         }

@@ -57,7 +57,7 @@ namespace BranoRen
 
 			if (valuePdc[property]!=null)
 			{
-				PropertyDescriptor pd =(PropertyDescriptor)valuePdc[property];
+				PropertyDescriptor pd =valuePdc[property];
 				SetControlProperty(collectionValue,pd,value);
 			}
 		}
